@@ -1,0 +1,27 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace TubeMarking.Views
+{
+    public partial class ParagraphsSettingDialog : Window
+    {
+        /// <summary>
+        /// Both buttons only close the window. Neither sets DialogResult, so ShowDialog returns
+        /// false either way.
+        /// </summary>
+        public ParagraphsSettingDialog()
+        {
+            InitializeComponent();
+        }
+
+        private void CancelButton_Click(object sender, RoutedEventArgs e)
+        {
+            this.Close();
+        }
+
+        private void OKButton_Click(object sender, RoutedEventArgs e)
+        {
+            this.Close();
+        }
+    }
+}
