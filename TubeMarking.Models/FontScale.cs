@@ -1,0 +1,9 @@
+namespace TubeMarking.Models
+{
+    public enum FontScale
+    {
+        大,
+        中,
+        小
+    }
+}

@@ -1,0 +1,9 @@
+namespace TubeMarking.Models
+{
+    public enum HalfCutMode
+    {
+        None,
+        cut,
+        Auto = cut
+    }
+}
