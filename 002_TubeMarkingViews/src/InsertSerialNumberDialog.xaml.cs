@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
-using Puty.Symbols;
-using Puty.Symbols.ViewModels;
+using Norlenex.Symbols;
+using Norlenex.Symbols.ViewModels;
 using Utils;
 using WPF.Windows;
 

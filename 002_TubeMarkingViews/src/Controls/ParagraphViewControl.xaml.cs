@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
-using Puty.Symbols;
+using Norlenex.Symbols;
 using Print.Printers;
 using TubeMarking.ViewModels;
 using TubeMarking.Models;

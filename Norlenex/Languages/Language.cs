@@ -1,0 +1,8 @@
+namespace Norlenex.Languages
+{
+    public enum Language
+    {
+        Chinese,
+        English
+    }
+}
