@@ -216,7 +216,7 @@ namespace TubeMarking.ViewModels
                 var mB = CustomMessageBox.Show(ResourceUtil.GetString("Document.SaveFileTip"), MessageBoxButton.YesNoCancel);
                 if (mB == MessageBoxResult.Yes)
                 {
-                    if (!EditingDocument.Save())
+                    if (!(item as DocumentViewModel).Save())
                     {
                         return false;
                     }

@@ -106,6 +106,7 @@ namespace TubeMarking.ViewModels
             // model alive for as long as Parent lives.
             Parent.MaterialChanged += Parent_MaterialChanged;
             Parent.MarginChanged += Parent_MarginChanged;
+            Parent.FontScaleChanged += Parent_FontScaleChanged;
             // Must run after Rows is filled, because GetValidRowCount reads row text to pick the
             // font size limit.
             InitializeFontSizes();
@@ -114,7 +115,7 @@ namespace TubeMarking.ViewModels
         bool _isChanged = false;
 
         /// <summary>
-        /// Handler that raises FontScale. Nothing in this class subscribes it to a Parent event.
+        /// Raises FontScale when the document's font scale changes.
         /// </summary>
         void Parent_FontScaleChanged(object sender, EventArgs e)
         {

@@ -608,7 +608,7 @@ namespace TubeMarking.ViewModels
 
                 if (StartNumber > EndNumber)
                 {
-                    CustomMessageBox.Show(ResourceUtil.GetString(" Print.Tip.InputValidNumber"), MessageBoxButton.OK);
+                    CustomMessageBox.Show(ResourceUtil.GetString("Print.Tip.InputValidNumber"), MessageBoxButton.OK);
                     return;
                 }
 
