@@ -8,7 +8,6 @@ using Print.Printers;
 using TubeMarking.ViewModels;
 using TubeMarking.Models;
 using Utils;
-using TubeMarking.Views.Helpers;
 
 
 namespace TubeMarking.Views.Controls
