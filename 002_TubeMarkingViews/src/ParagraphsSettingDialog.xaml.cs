@@ -1,13 +1,15 @@
 using System.Windows;
 using System.Windows.Controls;
+using TubeMarking.ViewModels;
 
 namespace TubeMarking.Views
 {
     public partial class ParagraphsSettingDialog : Window
     {
         /// <summary>
-        /// Both buttons only close the window. Neither sets DialogResult, so ShowDialog returns
-        /// false either way.
+        /// Edits the ParagraphsSettingViewModel the caller sets as DataContext. OK applies it, then
+        /// closes; Cancel only closes. Neither sets DialogResult, so ShowDialog returns false
+        /// either way.
         /// </summary>
         public ParagraphsSettingDialog()
         {
@@ -21,7 +23,23 @@ namespace TubeMarking.Views
 
         private void OKButton_Click(object sender, RoutedEventArgs e)
         {
+            ParagraphsSettingViewModel viewModel = this.DataContext as ParagraphsSettingViewModel;
+            if (viewModel != null)
+            {
+                viewModel.ApplyCommand.Execute(null);
+            }
             this.Close();
+        }
+
+        /// <summary>
+        /// Shows the value editor whose Tag is the chosen property.
+        /// </summary>
+        private void TargetPropertyComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            foreach (FrameworkElement editor in this.ValueEditorsGrid.Children)
+            {
+                editor.Visibility = object.Equals(editor.Tag, this.TargetPropertyComboBox.SelectedItem) ? Visibility.Visible : Visibility.Hidden;
+            }
         }
     }
 }

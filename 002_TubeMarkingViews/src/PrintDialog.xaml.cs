@@ -59,10 +59,19 @@ namespace TubeMarking.Views
             this.Close();
         }
 
+        /// <summary>
+        /// The dialog closes before printing starts, so the messages and the progress dialog of
+        /// StartPrint open over the main window.
+        /// </summary>
         private void PrintButton_Click(object sender, RoutedEventArgs e)
         {
             this.DialogResult = true;
             this.Close();
+            PrintViewModel printViewModel = this.DataContext as PrintViewModel;
+            if (printViewModel != null)
+            {
+                printViewModel.StartPrintCommand.Execute(null);
+            }
         }
 
         /// <summary>

@@ -18,7 +18,7 @@ namespace TubeMarking.Views.Controls
     public partial class ParagraphViewControl : UserControl
     {
         public static readonly DependencyProperty ParagraphModelProperty =
-            DependencyProperty.Register("ParagraphModel", typeof(ParagraphViewModel), typeof(ParagraphViewControl), new PropertyMetadata(null));
+            DependencyProperty.Register("ParagraphModel", typeof(ParagraphViewModel), typeof(ParagraphViewControl), new PropertyMetadata(null, OnParagraphModelChanged));
 
         public ParagraphViewControl()
         {
@@ -27,11 +27,35 @@ namespace TubeMarking.Views.Controls
             InitControl();
         }
 
+        /// <summary>
+        /// Lays the control out again for each paragraph it is given.
+        /// </summary>
+        private static void OnParagraphModelChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ParagraphViewControl control = d as ParagraphViewControl;
+            if (control != null)
+            {
+                control.InitControl();
+            }
+        }
+
         private void InitControl()
         {
             try
             {
                 Background = Brushes.White;
+
+                // A new layout starts from the XAML state: the rows and border of the previous
+                // paragraph go.
+                RowsPanel.Children.Clear();
+                RowsPanel.VerticalAlignment = VerticalAlignment.Center;
+                _border.Visibility = System.Windows.Visibility.Collapsed;
+                _border.ClearValue(System.Windows.Shapes.Shape.StrokeThicknessProperty);
+                _border.ClearValue(System.Windows.Shapes.Shape.StrokeDashArrayProperty);
+                _border.ClearValue(System.Windows.Shapes.Rectangle.RadiusXProperty);
+                _border.ClearValue(System.Windows.Shapes.Rectangle.RadiusYProperty);
+                UnderLine.Visibility = System.Windows.Visibility.Collapsed;
+                UnderLine.ClearValue(HeightProperty);
 
                 if (ParagraphModel == null)
                     return;
@@ -86,7 +110,7 @@ namespace TubeMarking.Views.Controls
                     }
 
                     sv.CharacterSpacing = space;
-                    sv.Text = row.GetDisplayText(1);
+                    sv.Text = row.GetDisplayText(0);
                     sv.FontScale = Paragraph.FontScale;
                     sv.FontSize = ParagraphModel.DisplayFontSize;   //使用段落的字体大小（注意与整个文档字体大小相同则不需要设置）
                     sv.TextAlignment = ParagraphModel.Parent.TextAlignment;
@@ -270,7 +294,14 @@ namespace TubeMarking.Views.Controls
             return HorizontalAlignment.Left;
         }
 
-        public ParagraphViewModel Paragraph { get; set; }
+        /// <summary>
+        /// The same value as ParagraphModel, under the name the layout reads.
+        /// </summary>
+        public ParagraphViewModel Paragraph
+        {
+            get { return ParagraphModel; }
+            set { ParagraphModel = value; }
+        }
 
         /// <summary>
         /// When no printer is selected, the printer series stored on the document decides.
