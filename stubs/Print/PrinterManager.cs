@@ -59,7 +59,7 @@ namespace Print
             }
         }
 
-        public static string GetPrintersFolder()
+        private static string GetPrintersFolder()
         {
             string folder = Environment.GetEnvironmentVariable("TUBEMARKING_PRINTERS");
             if (string.IsNullOrWhiteSpace(folder))
