@@ -860,7 +860,8 @@ namespace TubeMarking.ViewModels
                             File.Move(source.FullName, targetPath);
                     }
                 }
-                var txt = FileManagerViewModel.Instance.ReadFile(docFilePath);
+                // The unpacked copy is temporary; the recent lists get the archive once it is open.
+                var txt = FileManagerViewModel.Instance.ReadFile(docFilePath, false);
                 if (string.IsNullOrWhiteSpace(txt))
                     return;
                 var doc = JsonUtil.Deserialize<Document>(txt);
@@ -883,6 +884,7 @@ namespace TubeMarking.ViewModels
                 {
                     FilePath = filePath
                 };
+                FileManagerViewModel.Instance.AddLatestFile(filePath);
             }
             catch (Exception ex)
             {

@@ -116,7 +116,7 @@ namespace TubeMarking.ViewModels
         /// document as changed.
         /// </summary>
         private List<string> _ignoredChangePropertys =
-            new List<string>() { "IsChanged", "SelectedRow", "IsSelected", "SelectedParagraph", "IsRow1Selected", "IsRow2Selected", "IsRow3Selected", "IsRow4Selected", "SerialNumber", "HasContent" };
+            new List<string>() { "IsChanged", "SelectedRow", "IsSelected", "SelectedParagraph", "IsRow1Selected", "IsRow2Selected", "IsRow3Selected", "IsRow4Selected", "SerialNumber", "HasContent", "PreviewImagePath", "PreviewImage" };
 
         void Paragraphs_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
@@ -171,13 +171,12 @@ namespace TubeMarking.ViewModels
                     _selectedParagraph.SelectedRowChanged -= _selectedParagraph_SelectedRowChanged;
                     _selectedParagraph.IsSelected = false;
 
-                    // The lambda reads _selectedParagraph when it runs on the STA thread, not when
-                    // it is queued. By then the selection may have moved on or been cleared, which
-                    // is why the null check sits inside the lambda.
+                    // The paragraph being left is taken now, so the queued rebuild refreshes its
+                    // thumbnail and not that of the paragraph selected next.
+                    var leftParagraph = _selectedParagraph;
                     UIAction.STARun(() =>
                         {
-                            if (_selectedParagraph != null)//又可能快速切换，所以做下这个判断以防报错
-                                _selectedParagraph.PreviewImagePath = _selectedParagraph.BuildPreviewImage();
+                            leftParagraph.PreviewImagePath = leftParagraph.BuildPreviewImage();
                         });
                 }
 

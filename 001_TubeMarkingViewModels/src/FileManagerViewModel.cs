@@ -161,16 +161,18 @@ namespace TubeMarking.ViewModels
         /// 读取文件
         /// </summary>
         /// <param name="filePath">文件路径</param>
-        public string ReadFile(string filePath)
+        /// <param name="isRecorded">whether the path joins the recent lists</param>
+        public string ReadFile(string filePath, bool isRecorded = true)
         {
             // An empty string is returned both when the file is missing and when reading fails, so
-            // callers cannot tell an empty file from an error. Only a successful read adds the
-            // path to the recent lists.
+            // callers cannot tell an empty file from an error. Only a successful read of a
+            // recorded file adds the path to the recent lists.
             if (File.Exists(filePath))
                 try
                 {
                     var content = File.ReadAllText(filePath, Encoding.UTF8);
-                    AddLatestFile(filePath);
+                    if (isRecorded)
+                        AddLatestFile(filePath);
                     return content;
                 }
                 catch (Exception ex)

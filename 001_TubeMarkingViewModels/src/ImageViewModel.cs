@@ -281,9 +281,11 @@ namespace TubeMarking.ViewModels
             rate = width * 1.0 / _orignalBitmap.Width;
             height = (int)Math.Round(_orignalBitmap.Height * rate);
             var bm = ImageUtil.Resize(_orignalBitmap, width, height);
-            // The saved image is always thresholded, whatever ImageType or IsInverseColors are set
-            // to.
+            // The saved image is always thresholded, whatever ImageType is set to, and inverted
+            // when IsInverseColors is set, as in the preview.
             var bm1 = ImageUtil.GetWhiteBlackBitmap(bm, _threshold);
+            if (IsInverseColors)
+                bm1 = ImageUtil.GetInverseColorsBitmap(bm1);
 
             // Dashes are replaced with '0', and the returned id is the saved file name without
             // ".bmp".

@@ -345,7 +345,9 @@ namespace TubeMarking.ViewModels
             var length = ParagraphLength;
             foreach (var item in paragraphs)
             {
+                item.IsUpdateProperty = true;
                 item.Length = length;
+                item.IsUpdateProperty = false;
             }
         }
 
@@ -358,7 +360,9 @@ namespace TubeMarking.ViewModels
             int repeatCount = RepeatCount;
             foreach (var item in paragraphs)
             {
+                item.IsUpdateProperty = true;
                 item.RepeatCount = repeatCount;
+                item.IsUpdateProperty = false;
             }
         }
 
@@ -375,7 +379,9 @@ namespace TubeMarking.ViewModels
                 // For example, a paragraph whose largest size is 12 gets 12 when 16 is requested.
                 var maxFontSize = item.FontSizes.Max();
                 var fontSize1 = Math.Min(maxFontSize, fontSize);
+                item.IsUpdateProperty = true;
                 item.FontSize = fontSize1;
+                item.IsUpdateProperty = false;
             }
         }        
 
@@ -388,7 +394,9 @@ namespace TubeMarking.ViewModels
             var textDirection = TextDirection;
             foreach (var item in paragraphs)
             {
+                item.IsUpdateProperty = true;
                 item.TextDirection = textDirection;
+                item.IsUpdateProperty = false;
             }
         }
 
@@ -401,7 +409,9 @@ namespace TubeMarking.ViewModels
             var borderType = BorderType;
             foreach (var item in paragraphs)
             {
+                item.IsUpdateProperty = true;
                 item.BorderType = borderType;
+                item.IsUpdateProperty = false;
             }
         }
 
@@ -414,7 +424,9 @@ namespace TubeMarking.ViewModels
             int charSpacing = CharSpace;
             foreach (var item in paragraphs)
             {
+                item.IsUpdateProperty = true;
                 item.CharSpacing = charSpacing;
+                item.IsUpdateProperty = false;
             }
         }
 
@@ -427,7 +439,9 @@ namespace TubeMarking.ViewModels
             int lineSpacing = LineSpace;
             foreach (var item in paragraphs)
             {
+                item.IsUpdateProperty = true;
                 item.LineSpacing = lineSpacing;
+                item.IsUpdateProperty = false;
             }
         }
 

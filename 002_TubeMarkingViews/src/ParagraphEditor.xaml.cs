@@ -14,6 +14,19 @@ namespace TubeMarking.Views
         {
             InitializeComponent();
             this.PreviewKeyDown += ParagraphEditor_PreviewKeyDown;
+            // Only the rows the document previews and prints get an editor.
+            this.DataContextChanged += (sender, e) => ShowPrintableRows();
+            AppViewModel.Instance.DocumentMaxRowCountChanged += (sender, e) => UIAction.Run(ShowPrintableRows);
+        }
+
+        private void ShowPrintableRows()
+        {
+            ParagraphViewModel paragraph = this.DataContext as ParagraphViewModel;
+            int maxRowCount = paragraph == null ? 0 : paragraph.Parent.MaxRowCount;
+            for (int i = 0; i < EditorPanel.Children.Count; i++)
+            {
+                EditorPanel.Children[i].Visibility = i < maxRowCount ? Visibility.Visible : Visibility.Collapsed;
+            }
         }
         /// <summary>
         /// Paragraph.Index is 1-based: Up selects Paragraphs[index - 2] and Down selects

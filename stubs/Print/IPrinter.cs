@@ -30,7 +30,7 @@ namespace Print
         void Do(PrintTask task);
 
         /// <summary>
-        /// Resumes a Paused task from the first label not yet printed.
+        /// Resumes a Paused or Fault task from the first label not yet printed.
         /// </summary>
         void ContinueTask(PrintTask task);
     }

@@ -55,6 +55,13 @@ namespace Print.Printers
 
         public void ContinueTask(PrintTask task)
         {
+            // A task that ended in Fault goes on as a paused one does, its error cleared.
+            if (task.State == PrintTaskState.Fault)
+            {
+                task.PrinterError = null;
+                Start(task, PrintTaskState.Fault);
+                return;
+            }
             Start(task, PrintTaskState.Paused);
         }
 
