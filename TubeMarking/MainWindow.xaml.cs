@@ -154,7 +154,7 @@ namespace TubeMarking
                 DocumentViewModel oldDocument = app.EditingDocument;
                 TubePrinterSeries? oldSeries = app.Settings.PrinterSeries;
                 app.Settings.PrinterSeries = dialog.SelectedSeries;
-                app.NewDocumentCommand.Execute(null);
+                app.CreateNewDocument();
                 // Cancelling the save prompt keeps the old document, and with it its series.
                 if (app.EditingDocument == oldDocument)
                 {
@@ -320,9 +320,20 @@ namespace TubeMarking
             {
                 return;
             }
+            int? density = document.Density;
+            int halfCutDepth = document.HalfCutDepth;
             TubeMarking.Views.PrintDialog dialog = new TubeMarking.Views.PrintDialog(document);
             dialog.Owner = this;
             dialog.ShowDialog();
+            // The print dialog edits the same model through a view model of its own.
+            if (document.Density != density)
+            {
+                document.OnPropertyChanged(() => document.Density);
+            }
+            if (document.HalfCutDepth != halfCutDepth)
+            {
+                document.OnPropertyChanged(() => document.HalfCutDepth);
+            }
         }
     }
 }

@@ -102,9 +102,7 @@ namespace TubeMarking.ViewModels
                     SelecterPrinter = _selecterPrinter,
                     Language = _language
                 };
-                string filePath = GetSettingsFilePath();
-                Directory.CreateDirectory(Path.GetDirectoryName(filePath));
-                File.WriteAllText(filePath, JsonUtil.ToJsonString(record), Encoding.UTF8);
+                FileManagerViewModel.Instance.SaveFile(GetSettingsFilePath(), JsonUtil.ToJsonString(record));
             }
             catch (Exception ex)
             {

@@ -2,12 +2,14 @@ using System;
 using System.Globalization;
 using System.Reflection;
 using System.Windows.Data;
+using Utils;
 
 namespace TubeMarking.Views
 {
     /// <summary>
     /// Shows an enum value by its first declared name. Material and BorderType give one value
-    /// several names, and ToString would show whichever of them the framework picks.
+    /// several names, and ToString would show whichever of them the framework picks. A string
+    /// parameter is a resource key prefix: the text is then the resource parameter + name.
     /// </summary>
     public class EnumNameConverter : IValueConverter
     {
@@ -21,7 +23,7 @@ namespace TubeMarking.Views
             {
                 if (field.GetValue(null).Equals(value))
                 {
-                    return field.Name;
+                    return parameter is string ? ResourceUtil.GetString((string)parameter + field.Name) : field.Name;
                 }
             }
             return value.ToString();

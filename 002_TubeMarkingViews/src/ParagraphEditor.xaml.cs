@@ -15,8 +15,18 @@ namespace TubeMarking.Views
             InitializeComponent();
             this.PreviewKeyDown += ParagraphEditor_PreviewKeyDown;
             // Only the rows the document previews and prints get an editor.
-            this.DataContextChanged += (sender, e) => ShowPrintableRows();
-            AppViewModel.Instance.DocumentMaxRowCountChanged += (sender, e) => UIAction.Run(ShowPrintableRows);
+            this.DataContextChanged += ParagraphEditor_DataContextChanged;
+            AppViewModel.Instance.DocumentMaxRowCountChanged += AppViewModel_DocumentMaxRowCountChanged;
+        }
+
+        private void ParagraphEditor_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            ShowPrintableRows();
+        }
+
+        private void AppViewModel_DocumentMaxRowCountChanged(object sender, EventArgs e)
+        {
+            UIAction.Run(ShowPrintableRows);
         }
 
         private void ShowPrintableRows()

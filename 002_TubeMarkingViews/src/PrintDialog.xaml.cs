@@ -41,6 +41,7 @@ namespace TubeMarking.Views
             PrintViewModel printViewModel = sender as PrintViewModel;
             if (printViewModel != null)
                 printViewModel.Dispose();
+            this.DialogResult = true;
             PrintProgressDialog dlg = new PrintProgressDialog(printTask);
             dlg.Owner = Application.Current.MainWindow;
             dlg.ShowDialog();
@@ -60,13 +61,11 @@ namespace TubeMarking.Views
         }
 
         /// <summary>
-        /// The dialog closes before printing starts, so the messages and the progress dialog of
-        /// StartPrint open over the main window.
+        /// The dialog stays open while StartPrint checks the settings, so after one of its messages
+        /// the entries are still there; it closes when the task begins.
         /// </summary>
         private void PrintButton_Click(object sender, RoutedEventArgs e)
         {
-            this.DialogResult = true;
-            this.Close();
             PrintViewModel printViewModel = this.DataContext as PrintViewModel;
             if (printViewModel != null)
             {

@@ -5,10 +5,6 @@ namespace Norlenex.Symbols
     /// </summary>
     public class Symbol
     {
-        public Symbol()
-        {
-        }
-
         public string Data { get; set; }
 
         public SymbolType SymbolType { get; set; }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using Utils;
 
 namespace Norlenex.Symbols
 {
@@ -31,7 +32,7 @@ namespace Norlenex.Symbols
         /// </summary>
         public static string GetTempDirectory()
         {
-            return Path.Combine(Path.GetTempPath(), "TubeMarking", "Temp");
+            return Path.Combine(EnvironmentUtil.GetDocTempDir(false), "Temp");
         }
 
         /// <summary>
@@ -133,10 +134,6 @@ namespace Norlenex.Symbols
             }
             next = closeStart + closeTag.Length;
             string data = Unescape(text.Substring(openEnd + 1, closeStart - openEnd - 1));
-            if (type == SymbolType.BarCode)
-            {
-                return new BarCode() { Data = data };
-            }
             return new Symbol() { SymbolType = type, Data = data };
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Net.Http;
-using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows;
 using Utils;
@@ -33,7 +32,7 @@ namespace Norlenex.Update
                         message = ResourceUtil.GetString("Update.Failed");
                     }
                 }
-                else if (IsNewer(latest.VersionName, GetCurrentVersion(local)))
+                else if (IsNewer(latest.VersionName, local.VersionName))
                 {
                     message = string.Format(ResourceUtil.GetString("Update.NewVersion"), latest.VersionName, latest.DownloadUrl);
                 }
@@ -72,16 +71,6 @@ namespace Norlenex.Update
                 LogUtil.Log(ex, "");
                 return null;
             }
-        }
-
-        private static string GetCurrentVersion(AppInfo local)
-        {
-            if (local != null && !string.IsNullOrWhiteSpace(local.VersionName))
-            {
-                return local.VersionName;
-            }
-            Assembly entry = Assembly.GetEntryAssembly();
-            return entry == null ? string.Empty : entry.GetName().Version.ToString();
         }
 
         private static bool IsNewer(string latest, string current)

@@ -1,31 +1,15 @@
 using System;
-using System.Windows.Input;
 
 namespace Utils.MVVM
 {
-    public class RelayCommand : ICommand
+    /// <summary>
+    /// 不带参数的命令，忽略命令参数。
+    /// </summary>
+    public class RelayCommand : RelayCommand<object>
     {
-        private readonly Action _execute;
-
         public RelayCommand(Action execute)
+            : base(parameter => execute())
         {
-            _execute = execute;
-        }
-
-        public event EventHandler CanExecuteChanged
-        {
-            add { CommandManager.RequerySuggested += value; }
-            remove { CommandManager.RequerySuggested -= value; }
-        }
-
-        public bool CanExecute(object parameter)
-        {
-            return true;
-        }
-
-        public void Execute(object parameter)
-        {
-            _execute();
         }
     }
 }

@@ -7,7 +7,7 @@ namespace WPF.Windows
 {
     /// <summary>
     /// 模态消息框，按钮文字取自应用程序资源 MessageBox.OK / Cancel / Yes / No。
-    /// 用窗口的关闭按钮关闭时返回 Cancel，没有 Cancel 按钮时返回 No。
+    /// 用窗口的关闭按钮关闭时返回 Cancel，没有 Cancel 按钮时返回 OK 或 No。
     /// </summary>
     public class CustomMessageBox : Window
     {
@@ -22,7 +22,7 @@ namespace WPF.Windows
             this.MinWidth = 300;
             this.MaxWidth = 560;
             bool hasCancel = button == MessageBoxButton.OKCancel || button == MessageBoxButton.YesNoCancel;
-            _result = hasCancel ? MessageBoxResult.Cancel : MessageBoxResult.No;
+            _result = hasCancel ? MessageBoxResult.Cancel : button == MessageBoxButton.OK ? MessageBoxResult.OK : MessageBoxResult.No;
 
             StackPanel buttonsPanel = new StackPanel()
             {

@@ -10,7 +10,7 @@ namespace Print
         private PrinterError? _printerError;
         private int _printedPageCount;
 
-        public PrintTask(IPrinter selectedPrinter, PrintItem printItem)
+        internal PrintTask(IPrinter selectedPrinter, PrintItem printItem)
         {
             _selectedPrinter = selectedPrinter;
             _printItem = printItem;

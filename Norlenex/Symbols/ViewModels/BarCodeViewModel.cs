@@ -7,17 +7,15 @@ namespace Norlenex.Symbols.ViewModels
     /// </summary>
     public class BarCodeViewModel : ObservableObject
     {
-        private string _text;
         private BarCode _model = new BarCode();
 
         public string Text
         {
-            get { return this._text; }
+            get { return this._model.Data; }
             set
             {
-                if (this._text != value)
+                if (this._model.Data != value)
                 {
-                    this._text = value;
                     this._model.Data = value;
                     OnPropertyChanged(() => Text);
                     OnPropertyChanged(() => Token);

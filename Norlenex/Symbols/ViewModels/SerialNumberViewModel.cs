@@ -1,4 +1,3 @@
-using System.Globalization;
 using Utils.MVVM;
 
 namespace Norlenex.Symbols.ViewModels
@@ -77,20 +76,20 @@ namespace Norlenex.Symbols.ViewModels
                 return string.Empty;
             }
             decimal start;
-            if (!decimal.TryParse(this._start, NumberStyles.Number, CultureInfo.InvariantCulture, out start))
+            if (!decimal.TryParse(this._start, out start))
             {
                 return ((char)(this._start[0] + pageIndex)).ToString();
             }
             switch (this._format)
             {
                 case "0.0-99.0":
-                    return (start + pageIndex * 0.1m).ToString("0.0", CultureInfo.InvariantCulture);
+                    return (start + pageIndex * 0.1m).ToString("0.0");
                 case "0.00-99.00":
-                    return (start + pageIndex * 0.01m).ToString("0.00", CultureInfo.InvariantCulture);
+                    return (start + pageIndex * 0.01m).ToString("0.00");
                 case "000-999":
-                    return (start + pageIndex).ToString("000", CultureInfo.InvariantCulture);
+                    return (start + pageIndex).ToString("000");
                 default:
-                    return (start + pageIndex).ToString(CultureInfo.InvariantCulture);
+                    return (start + pageIndex).ToString();
             }
         }
     }

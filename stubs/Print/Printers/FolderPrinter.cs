@@ -55,24 +55,14 @@ namespace Print.Printers
 
         public void ContinueTask(PrintTask task)
         {
-            // A task that ended in Fault goes on as a paused one does, its error cleared.
-            if (task.State == PrintTaskState.Fault)
-            {
-                task.PrinterError = null;
-                Start(task, PrintTaskState.Fault);
-                return;
-            }
-            Start(task, PrintTaskState.Paused);
-        }
-
-        public override string ToString()
-        {
-            return _name;
+            // A task that ended in Fault goes on as a paused one does.
+            Start(task, task.State == PrintTaskState.Fault ? PrintTaskState.Fault : PrintTaskState.Paused);
         }
 
         /// <summary>
         /// Sets Ready on the caller's thread and starts a worker, unless one still owns the task
-        /// (it was paused in the middle of a label); that one then simply goes on.
+        /// (it was paused in the middle of a label); that one then simply goes on. An earlier error
+        /// is cleared.
         /// </summary>
         private void Start(PrintTask task, PrintTaskState expectedState)
         {
@@ -82,6 +72,7 @@ namespace Print.Printers
                 {
                     return;
                 }
+                task.PrinterError = null;
                 task.State = PrintTaskState.Ready;
                 if (task.IsRunning)
                 {
@@ -99,7 +90,7 @@ namespace Print.Printers
 
         private void Run(PrintTask task)
         {
-            List<ParagraphIndexInfo> labels = task.PrintItem.Paragraphs ?? new List<ParagraphIndexInfo>();
+            List<ParagraphIndexInfo> labels = task.PrintItem.Paragraphs;
             while (true)
             {
                 lock (task.SyncRoot)
@@ -122,9 +113,9 @@ namespace Print.Printers
                     lock (task.SyncRoot)
                     {
                         task.IsRunning = false;
+                        task.PrinterError = error;
+                        task.State = PrintTaskState.Fault;
                     }
-                    task.PrinterError = error;
-                    task.State = PrintTaskState.Fault;
                     return;
                 }
                 task.OnLabelPrinted();
@@ -164,10 +155,11 @@ namespace Print.Printers
                 if (task.JobFolder == null)
                 {
                     task.JobFolder = Path.Combine(_vPath, "Job_" + DateTime.Now.ToString("yyyyMMdd_HHmmss_fff"));
-                    Directory.CreateDirectory(task.JobFolder);
                 }
+                // Made again after the printer folder was removed and put back.
+                Directory.CreateDirectory(task.JobFolder);
                 bitmap.Save(Path.Combine(task.JobFolder, GetImageFileName(task.PrintedPageCount)), ImageFormat.Png);
-                WriteJobFile(task, task.PrintedPageCount + 1);
+                WriteJobFile(task);
                 return PrinterError.Success;
             }
             catch (Exception ex)
@@ -187,13 +179,13 @@ namespace Print.Printers
         }
 
         /// <summary>
-        /// Rewrites job.json with the settings and the first printedCount labels.
+        /// Rewrites job.json with the settings and the labels printed so far, the current one included.
         /// </summary>
-        private void WriteJobFile(PrintTask task, int printedCount)
+        private void WriteJobFile(PrintTask task)
         {
             PrintItem item = task.PrintItem;
             List<object> labels = new List<object>();
-            for (int i = 0; i < printedCount; i++)
+            for (int i = 0; i <= task.PrintedPageCount; i++)
             {
                 ParagraphIndexInfo info = item.Paragraphs[i];
                 labels.Add(new

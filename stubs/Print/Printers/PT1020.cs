@@ -10,10 +10,5 @@ namespace Print.Printers
             : base(vPath, name)
         {
         }
-
-        public override string IconPath
-        {
-            get { return "pack://application:,,,/Print;component/Images/PT1020.png"; }
-        }
     }
 }
