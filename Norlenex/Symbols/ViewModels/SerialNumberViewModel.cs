@@ -1,3 +1,4 @@
+using System.Globalization;
 using Utils.MVVM;
 
 namespace Norlenex.Symbols.ViewModels
@@ -76,20 +77,20 @@ namespace Norlenex.Symbols.ViewModels
                 return string.Empty;
             }
             decimal start;
-            if (!decimal.TryParse(this._start, out start))
+            if (!decimal.TryParse(this._start, NumberStyles.Number, CultureInfo.InvariantCulture, out start))
             {
                 return ((char)(this._start[0] + pageIndex)).ToString();
             }
             switch (this._format)
             {
                 case "0.0-99.0":
-                    return (start + pageIndex * 0.1m).ToString("0.0");
+                    return (start + pageIndex * 0.1m).ToString("0.0", CultureInfo.InvariantCulture);
                 case "0.00-99.00":
-                    return (start + pageIndex * 0.01m).ToString("0.00");
+                    return (start + pageIndex * 0.01m).ToString("0.00", CultureInfo.InvariantCulture);
                 case "000-999":
-                    return (start + pageIndex).ToString("000");
+                    return (start + pageIndex).ToString("000", CultureInfo.InvariantCulture);
                 default:
-                    return (start + pageIndex).ToString();
+                    return (start + pageIndex).ToString(CultureInfo.InvariantCulture);
             }
         }
     }
