@@ -399,6 +399,7 @@ namespace TubeMarking.ViewModels
                 }
 
             }
+            fonts.Dispose();
         }
 
         private static void InitializeFontFamilysEn()
@@ -409,6 +410,7 @@ namespace TubeMarking.ViewModels
             {
                 _fontFamilys.Add(new FontFamily(item.Name));
             }
+            fonts.Dispose();
             // In English, Segoe UI is moved to the front when installed.
             var uiFont = _fontFamilys.FirstOrDefault(f => f.Source == "Segoe UI");
             if (uiFont != null)
@@ -446,7 +448,8 @@ namespace TubeMarking.ViewModels
                     // dropped too, so one device cannot linger under a second object.
                     List<IPrinter> rmPrinters = Printers.Where(p => p.VPath == printer.VPath).ToList();
                     rmPrinters.ForEach(p => Printers.Remove(p));
-                    if (SelectedPrinter == null)
+                    // A removed printer that was selected gives way to the first one left.
+                    if (SelectedPrinter == null || !Printers.Contains(SelectedPrinter))
                     {
                         SelectedPrinter = Printers.FirstOrDefault();
                     }

@@ -16,7 +16,7 @@ using WPF.Windows;
 
 namespace TubeMarking.ViewModels
 {
-    public class DocumentViewModel : ObservableObject, ITabItemViewModel
+    public class DocumentViewModel : ObservableObject, ITabItemViewModel, IDisposable
     {
         public DocumentViewModel(Document document)
         {
@@ -924,12 +924,12 @@ namespace TubeMarking.ViewModels
                                 return;
 
                             // Both neighbours are looked up by Index before anything is removed.
-                            // They are the paragraphs just after and just before the highest
-                            // checked one.
+                            // They are the paragraph just after the highest checked one and the
+                            // nearest unchecked one before it, so both survive the removal.
                             var checkList = Paragraphs.Where(x => x.IsChecked).ToList();
                             int selectParMaxIndex = checkList.Max(x => x.Index);                            
                             ParagraphViewModel selectNextParVM = Paragraphs.FirstOrDefault(x => x.Index == selectParMaxIndex +1);//最大行的下一行
-                            ParagraphViewModel selectPriParVM = Paragraphs.FirstOrDefault(x => x.Index == selectParMaxIndex - 1);//最大行的上一行
+                            ParagraphViewModel selectPriParVM = Paragraphs.LastOrDefault(x => x.Index < selectParMaxIndex && !x.IsChecked);//最大行的上一行
 
                             Paragraph parModel = null;
                             // The settings for the replacement are taken before the removal,
@@ -1116,8 +1116,13 @@ namespace TubeMarking.ViewModels
         #endregion
 
         #region Save
+        /// <summary>
+        /// Detaches the app-wide event when the tab closes; while it is attached the finalizer
+        /// never runs.
+        /// </summary>
         public void Dispose()
         {
+            AppViewModel.Instance.SelectedPrinterChanged -= Instance_SelectedPrinterChanged;
         }
         private void SaveExecute()
         {
@@ -1640,7 +1645,7 @@ namespace TubeMarking.ViewModels
             get
             {
                 if (DocumentSeries == TubePrinterSeries.p800)
-                    return "1-5";
+                    return "1-10";
                 return MinHalfCutDepth + "-" + MaxHalfCutDepth;
             }
         }

@@ -52,9 +52,8 @@ namespace TubeMarking.ViewModels
                 FilePath.ToLower().EndsWith(".svg"))
             {
                 var bytes = System.IO.File.ReadAllBytes(FilePath);
-                // Encoding.Default is the system ANSI code page, so the SVG text is not decoded as
-                // UTF-8.
-                SVGContent = System.Text.Encoding.Default.GetString(bytes);
+                // SVG files are UTF-8 text, whatever the system code page is.
+                SVGContent = System.Text.Encoding.UTF8.GetString(bytes);
                 IsSvg = true;
             }
             else
@@ -135,6 +134,8 @@ namespace TubeMarking.ViewModels
 
         private int _updateFlag = 0;
         private bool _isUpdateTing = false;
+        private readonly object _updateLock = new object();
+        private readonly object _renderLock = new object();
 
         /// <summary>
         /// 开始更新图片
@@ -145,9 +146,12 @@ namespace TubeMarking.ViewModels
             // runs at a time. The worker keeps re-rendering until no change has arrived during its
             // last pass, so a burst of slider moves costs only a few renders.
             if (IsSvg) return;
-            _updateFlag++;
-            if (_isUpdateTing) return;
-            _isUpdateTing = true;
+            lock (_updateLock)
+            {
+                _updateFlag++;
+                if (_isUpdateTing) return;
+                _isUpdateTing = true;
+            }
             Task.Factory.StartNew(() =>
             {
                 try
@@ -162,7 +166,14 @@ namespace TubeMarking.ViewModels
                 {
                     LogUtil.Log(ex, "");
                 }
-                _isUpdateTing = false;
+                // A change that came in after the last pass, while the flag was still set, starts
+                // another worker.
+                lock (_updateLock)
+                {
+                    _isUpdateTing = false;
+                    if (_updateFlag == 0) return;
+                }
+                StartUpdateImage();
             });
         }
 
@@ -184,48 +195,53 @@ namespace TubeMarking.ViewModels
 
         private void UpdataImageToMode()
         {
-            try
+            // The worker and the UI thread both render from the one GDI bitmap, which does not
+            // allow two users at once.
+            lock (_renderLock)
             {
-                if (this.ImageType == ImageType.BlackWhite)
+                try
                 {
-                    Bitmap bm = _orignalBitmap;
-                    var bm1 = ImageUtil.GetWhiteBlackBitmap(bm, Threshold);
-                    if (IsInverseColors)
+                    if (this.ImageType == ImageType.BlackWhite)
                     {
-                        bm = ImageUtil.GetInverseColorsBitmap(bm1);
-                        // The thresholded intermediate is released once its inverted copy exists.
-                        bm1.Dispose();
-                        bm1 = bm;
-                    }
-                    var imageSource = ImageUtil.ToImageSource(bm1);
-                    // Freezing lets an ImageSource built on the worker thread be used by the UI
-                    // thread.
-                    if (imageSource != null) imageSource.Freeze();
-                    ImageSource = imageSource;
-                    // Disposed only after it has been converted to an ImageSource.
-                    if (bm1 != null) bm1.Dispose();
-                }
-                else
-                {
-                    if (IsInverseColors)
-                    {
-                        var bm1 = ImageUtil.GetInverseColorsBitmap(_orignalBitmap);
+                        Bitmap bm = _orignalBitmap;
+                        var bm1 = ImageUtil.GetWhiteBlackBitmap(bm, Threshold);
+                        if (IsInverseColors)
+                        {
+                            bm = ImageUtil.GetInverseColorsBitmap(bm1);
+                            // The thresholded intermediate is released once its inverted copy exists.
+                            bm1.Dispose();
+                            bm1 = bm;
+                        }
                         var imageSource = ImageUtil.ToImageSource(bm1);
+                        // Freezing lets an ImageSource built on the worker thread be used by the UI
+                        // thread.
                         if (imageSource != null) imageSource.Freeze();
                         ImageSource = imageSource;
+                        // Disposed only after it has been converted to an ImageSource.
                         if (bm1 != null) bm1.Dispose();
                     }
                     else
                     {
-                        // Default without inversion reuses the cached original and performs no
-                        // conversion.
-                        ImageSource = _orignalImage;
+                        if (IsInverseColors)
+                        {
+                            var bm1 = ImageUtil.GetInverseColorsBitmap(_orignalBitmap);
+                            var imageSource = ImageUtil.ToImageSource(bm1);
+                            if (imageSource != null) imageSource.Freeze();
+                            ImageSource = imageSource;
+                            if (bm1 != null) bm1.Dispose();
+                        }
+                        else
+                        {
+                            // Default without inversion reuses the cached original and performs no
+                            // conversion.
+                            ImageSource = _orignalImage;
+                        }
                     }
                 }
-            }
-            catch (Exception ex)
-            {
-                LogUtil.Log(ex, "");
+                catch (Exception ex)
+                {
+                    LogUtil.Log(ex, "");
+                }
             }
         }
 
@@ -284,8 +300,13 @@ namespace TubeMarking.ViewModels
             // The saved image is always thresholded, whatever ImageType is set to, and inverted
             // when IsInverseColors is set, as in the preview.
             var bm1 = ImageUtil.GetWhiteBlackBitmap(bm, _threshold);
+            bm.Dispose();
             if (IsInverseColors)
-                bm1 = ImageUtil.GetInverseColorsBitmap(bm1);
+            {
+                bm = ImageUtil.GetInverseColorsBitmap(bm1);
+                bm1.Dispose();
+                bm1 = bm;
+            }
 
             // Dashes are replaced with '0', and the returned id is the saved file name without
             // ".bmp".
@@ -298,6 +319,7 @@ namespace TubeMarking.ViewModels
             }
             var filePath = System.IO.Path.Combine(folderPath, fileName);
             bm1.Save(filePath);
+            bm1.Dispose();
 
             return guid;
         }

@@ -319,9 +319,13 @@ namespace TubeMarking.ViewModels
 
                 if (decimal.TryParse(start, out startInt))//判断是否存在序列号
                 {
-                    // Only Start is checked with TryParse. If Start is numeric and End is not,
-                    // Decimal.Parse throws here.
-                    decimal endInt = Decimal.Parse(end);
+                    // An End that is not a number, as while it is being typed, counts as Start:
+                    // one value.
+                    decimal endInt;
+                    if (!decimal.TryParse(end, out endInt))
+                    {
+                        endInt = startInt;
+                    }
 
                     decimal range = endInt - startInt;
                     if (range > 0)
@@ -365,11 +369,11 @@ namespace TubeMarking.ViewModels
                 else
                 {
                     // A non-numeric serial counts characters using only the first character of
-                    // each end. Example: "A" to "E" gives 4+1 = 5. An empty Start or End throws
-                    // here.
-                    int range = end[0] - start[0];
+                    // each end. Example: "A" to "E" gives 4+1 = 5, and "A" to "A" gives 1. An
+                    // empty Start or End, as while it is being typed, gives one value.
+                    int range = string.IsNullOrEmpty(start) || string.IsNullOrEmpty(end) ? 0 : end[0] - start[0];
 
-                    if (range > 0)
+                    if (range >= 0)
                     {
                         return range + 1;
                     }
@@ -1363,6 +1367,11 @@ namespace TubeMarking.ViewModels
 
                 return string.Empty;
             }
+            finally
+            {
+                // The GDI bitmap is only needed until it is saved.
+                if (image != null) image.Dispose();
+            }
         }
         private void SaveImageSourceToFile(ImageSource imageSource, string filePath)
         {
@@ -1395,12 +1404,9 @@ namespace TubeMarking.ViewModels
         {
             DateTime now = DateTime.Now;
 
-            // The whole pattern goes through DateTime.ToString. Only the letters that form date
-            // format codes are replaced. The GUID makes the name unique, but its letters and
-            // digits still go through the formatter.
-            string fileName = now.ToString(
-                string.Format("yyyyMMdd_Row{0}_{1}", Index, System.Guid.NewGuid().ToString())
-                );
+            // Only the date goes through the date format; the row and the GUID, which makes the
+            // name unique, are written as they are.
+            string fileName = string.Format("{0:yyyyMMdd}_Row{1}_{2}", now, Index, System.Guid.NewGuid().ToString());
 
             string imageName = Path.Combine(
                 EnvironmentUtil.GetDocTempDir(true),

@@ -528,7 +528,7 @@ namespace TubeMarking.ViewModels
                                     paragraphViewer.VerticalAlignment = VerticalAlignment.Center;
                                     paragraphViewer.Margin = new Thickness(pixelMargin, 0, pixelMargin, 0);
                                 }
-                                else if (paragraph.Parent.Material == Material.Label120B || paragraph.Parent.Material == Material.Label120H || paragraph.Parent.Material == Material.Label120 || paragraph.Parent.Material == Material.LabelRecyle)
+                                else if (paragraph.Parent.Material == Material.Label120B || paragraph.Parent.Material == Material.Label120H || paragraph.Parent.Material == Material.Label120)
                                 {
                                     height = 8;
                                     paragraphViewer.VerticalAlignment = VerticalAlignment.Bottom;
