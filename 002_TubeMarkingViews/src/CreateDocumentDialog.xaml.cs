@@ -25,12 +25,16 @@ namespace TubeMarking.Views
 
             if (selectedPrinter != null)
             {
-                // Only a P900 printer gets a preselected button here; any other printer type
-                // leaves neither button as default, so Enter does nothing until one is focused.
+                // A P900 printer preselects P900; any other printer type preselects P800.
                 if (selectedPrinter is Print.Printers.P900)
                 {
                     P900SeriesButton.Focus();
                     P900SeriesButton.IsDefault = true;
+                }
+                else
+                {
+                    P800SeriesButton.IsDefault = true;
+                    P800SeriesButton.Focus();
                 }
 
             }

@@ -43,12 +43,18 @@ namespace TubeMarking.Views
         public bool IsMergedPrint = true;
 
         /// <summary>
+        /// 整体打印的最大列数，即构造函数给出的列数
+        /// </summary>
+        private int _mergedMaxColumnCount;
+
+        /// <summary>
         /// 构造函数
         /// </summary>
         /// <param name="maxColumnCount">最大列数</param>
         public ImportExcelDialog(int maxColumnCount = 4)
         {
             this.MaxColumnCount = maxColumnCount;
+            this._mergedMaxColumnCount = maxColumnCount;
 
             this.InitializeComponent();
 
@@ -56,6 +62,8 @@ namespace TubeMarking.Views
             this._controls.Add(this.btnCancel);
             this._controls.Add(this.SelectFileButton);
             this._controls.Add(this.SheetsComboBox);
+            this._controls.Add(this.rbt_MergedPrint);
+            this._controls.Add(this.rbt_CellPrint);
 
             this.btnOK.PreviewMouseLeftButtonDown += this.BtnOK_PreviewMouseLeftButtonDown;
             this.btnOK.Click += this.BtnOK_Click;
@@ -188,10 +196,12 @@ namespace TubeMarking.Views
             this.SetIsEnabled(false);
             this.Cursor = Cursors.Wait;
 
-            // Per-cell printing raises the column limit to 10. Switching back to merged mode does
-            // not restore the constructor value.
+            // Per-cell printing raises the column limit to 10; merged printing uses the
+            // constructor value.
             if (this.PrintType != Models.PrintType.Merger)
                 this.MaxColumnCount = 10;
+            else
+                this.MaxColumnCount = this._mergedMaxColumnCount;
 
             // The import runs off the UI thread so large sheets do not freeze the dialog; the
             // controls stay disabled until the UI callback below re-enables them.
@@ -206,6 +216,7 @@ namespace TubeMarking.Views
                 catch (Exception ex)
                 {
                     LogUtil.Log(ex);
+                    this.DataTable = null;
 
                     UIAction.Run(() =>
                     {
@@ -215,8 +226,8 @@ namespace TubeMarking.Views
                 }
 
                 // This callback is queued even when the import threw, so the cursor and controls
-                // are always restored. If the catch above fired, DataTable still holds the
-                // previous sheet's table, which then gets the two extra columns added again.
+                // are always restored. If the catch above fired, DataTable is null, so the
+                // previous sheet's table is neither processed again nor confirmed.
                 UIAction.Run(() =>
                 {
                     try
@@ -301,28 +312,24 @@ namespace TubeMarking.Views
                             this.PreviewDataGrid.ItemsSource = null;
                         }
 
-                        // The cut-off tips are only updated in merged mode; in per-cell mode they
-                        // keep whatever visibility the last merged import left.
-                        if (this.PrintType == PrintType.Merger)
+                        // The cut-off tips follow every import, merged or per cell.
+                        if (actualColumnCount > this.MaxColumnCount)
                         {
-                            if (actualColumnCount > this.MaxColumnCount)
-                            {
-                                this.TipTextBlock.Text = string.Format(ResourceUtil.GetString("Excel.MaxColumnTip"), this.MaxColumnCount);
-                                this.TipTextBlock.Visibility = System.Windows.Visibility.Visible;
-                            }
-                            else
-                            {
-                                this.TipTextBlock.Visibility = System.Windows.Visibility.Collapsed;
-                            }
+                            this.TipTextBlock.Text = string.Format(ResourceUtil.GetString("Excel.MaxColumnTip"), this.MaxColumnCount);
+                            this.TipTextBlock.Visibility = System.Windows.Visibility.Visible;
+                        }
+                        else
+                        {
+                            this.TipTextBlock.Visibility = System.Windows.Visibility.Collapsed;
+                        }
 
-                            if (actualRowCount > ImportExcelDialog.MaxRowCount)
-                            {
-                                this.MaxRowTip.Visibility = System.Windows.Visibility.Visible;
-                            }
-                            else
-                            {
-                                this.MaxRowTip.Visibility = System.Windows.Visibility.Collapsed;
-                            }
+                        if (actualRowCount > ImportExcelDialog.MaxRowCount)
+                        {
+                            this.MaxRowTip.Visibility = System.Windows.Visibility.Visible;
+                        }
+                        else
+                        {
+                            this.MaxRowTip.Visibility = System.Windows.Visibility.Collapsed;
                         }
                     }
                     catch (Exception ex)
@@ -389,6 +396,9 @@ namespace TubeMarking.Views
                 var sheets = ExcelUtil.GetSheets(openFileDialog.FileName);
                 if (sheets == null || sheets.Count <= 0)
                 {
+                    // The previous file's table goes too, so OK cannot confirm it.
+                    this.DataTable = null;
+                    this.btnOK.IsEnabled = false;
                     this.PreviewDataGrid.ItemsSource = null;
                     CustomMessageBox.Show(ResourceUtil.GetString("Excel.Import.Failed.Tip"), this, MessageBoxButton.OK);
                 }

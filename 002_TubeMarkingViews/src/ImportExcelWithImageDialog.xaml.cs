@@ -118,8 +118,9 @@ namespace TubeMarking.Views
                 catch (Exception exp)
                 {
                     LogUtil.Log(exp,"导入excel");
-                    // Failure is reported on the UI thread. The UI continuation below still runs
-                    // afterwards, so it must handle a DataTable left as it was before.
+                    // The earlier sheet's table goes, so it can be neither processed again nor
+                    // confirmed. Failure is reported on the UI thread.
+                    DataTable = null;
                     UIAction.Run(action);
                 }
 
@@ -237,9 +238,9 @@ namespace TubeMarking.Views
                     }
                     Cursor = Cursors.Arrow;
                     SetIsEnabled(true);
-                    // OK is enabled only when a preview exists, which overrides the blanket
-                    // re-enable done by SetIsEnabled.
-                    this.btnOK.IsEnabled = this.PreviewDataGrid.ItemsSource != null;
+                    // OK is enabled only when a preview or images exist, which overrides the
+                    // blanket re-enable done by SetIsEnabled.
+                    this.btnOK.IsEnabled = this.PreviewDataGrid.ItemsSource != null || (ImagePaths != null && ImagePaths.Count > 0);
 
                 });
             });
@@ -317,9 +318,9 @@ namespace TubeMarking.Views
                         Cursor = Cursors.Arrow;
 
                         SetIsEnabled(true);
-                        // OK depends on images alone here, even when a sheet preview is already
-                        // loaded.
-                        this.btnOK.IsEnabled = ImagePaths != null && ImagePaths.Count > 0;
+                        // OK needs a sheet preview or images, as BtnOK_PreviewMouseLeftButtonDown
+                        // does.
+                        this.btnOK.IsEnabled = PreviewDataGrid.ItemsSource != null || (ImagePaths != null && ImagePaths.Count > 0);
 
                     });
                 });
@@ -346,6 +347,9 @@ namespace TubeMarking.Views
                 // import starts.
                 if (sheets == null || !(sheets.Count > 0))
                 {
+                    // The previous file's table goes too, so OK cannot confirm it.
+                    DataTable = null;
+                    this.btnOK.IsEnabled = ImagePaths != null && ImagePaths.Count > 0;
                     PreviewDataGrid.ItemsSource = null;
                     CustomMessageBox.Show(ResourceUtil.GetString("Excel.Import.Failed.Tip"), this, MessageBoxButton.OK);
                 }

@@ -55,7 +55,7 @@ namespace TubeMarking.Views
             if (e.Key == System.Windows.Input.Key.Up || e.Key == System.Windows.Input.Key.Down)
             {
                 DocumentViewModel document = AppViewModel.Instance.EditingDocument;
-                ParagraphViewModel paragraph = document.SelectedParagraph;
+                ParagraphViewModel paragraph = document == null ? null : document.SelectedParagraph;
                 if (paragraph != null)
                 {
                     int index = paragraph.Index;

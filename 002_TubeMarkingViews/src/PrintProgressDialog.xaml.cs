@@ -49,6 +49,8 @@ namespace TubeMarking.Views
             {
                 base.OnClosed(e);
                 _dispatcherTimer.Stop();
+                // The task may live on; it must not keep the closed dialog or restart its timer.
+                _printTaskViewModel.PrintTask.StateChanged -= this.PrintTask_StateChanged;
             }
             catch (Exception ex)
             {
