@@ -487,7 +487,7 @@ namespace TubeMarking.ViewModels
                 // converting at Parent.Dpi pixels per 25.4 mm.
                 double maxLine = maxLength - Parent.Margin * 2;
 
-                double maxContentLength = ((double)Parent.Dpi * maxLine / 25.4 - thickness.Left - thickness.Right
+                double maxContentLength = (Parent.Dpi * maxLine / 25.4 - thickness.Left - thickness.Right
                             - padding.Left - padding.Right);
 
                 return maxContentLength;

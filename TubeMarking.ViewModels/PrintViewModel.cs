@@ -467,12 +467,12 @@ namespace TubeMarking.ViewModels
                     {
                         IPrinter selectedPrinter = AppViewModel.Instance.SelectedPrinter;
 
-                        ParagraphViewModel paragraph = Document.Paragraphs[(int)paragraphIndexInfo.Index];
+                        ParagraphViewModel paragraph = Document.Paragraphs[paragraphIndexInfo.Index];
                         UserControl paragraphViewer = GetParagraphViewer(paragraph, paragraphIndexInfo);
 
                         // This is pixels per millimetre, despite the name. For example, 254 dpi
                         // gives 10 px/mm.
-                        double pixelsPerInch = (double)Document.Dpi / 25.4;
+                        double pixelsPerInch = Document.Dpi / 25.4;
                         double minWidth = pixelsPerInch * paragraph.MinWidth;
                         double minHeight = pixelsPerInch * paragraph.MinHeight;
                         double paragraphViewerWidth = paragraphViewer.Width;
